@@ -1,0 +1,27 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Garrefen.Mobile.Extensions
+{
+    [ContentProperty(nameof(Source))]
+    public class ImageResourceExtension2 : IMarkupExtension
+    {
+        public string Source { get; set; }
+
+        public object ProvideValue(IServiceProvider serviceProvider)
+        {
+            // A null Source yields null, leaving the target property without an image source.
+            if (Source == null)
+                return null;
+
+            var test = string.Empty;
+            var imageSource = new FileImageSource
+            {
+                File = test ?? ""
+            };
+
+            return imageSource;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Garrefen.Mobile.Helpers
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    public class SvgHelper
+    {
+        public SvgHelper()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Garrefen.Mobile.Interfaces
+{
+    public interface IFileHelper
+    {
+        /// <summary>
+        /// Returns a full local path for the given file name.
+        /// </summary>
+        string GetLocalFilePath(string filename);
+    }
+}

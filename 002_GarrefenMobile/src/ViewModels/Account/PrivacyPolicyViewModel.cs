@@ -1,0 +1,98 @@
+using Garrefen.Mobile.Helpers;
+using Garrefen.Mobile.Views;
+using System;
+using System.Windows.Input;
+using Xamarin.Forms;
+
+namespace Garrefen.Mobile.ViewModels.Account
+{
+    /// <summary>
+    /// Shows the bundled privacy policy page; accepting only pops this page, nothing is recorded.
+    /// </summary>
+    public class PrivacyPolicyViewModel : BaseViewModel
+    {
+        private string _html;
+
+        public string Html
+        {
+            get
+            {
+                if (_html == null)
+                {
+                    // Loaded once on first read and cached; a null result is retried on every
+                    // later read.
+                    _html = ResourcesHelper.LoadResource("Garrefen.Mobile.Resources.PrivacyPolicy.html");
+                }
+                return _html;
+            }
+            set
+            {
+                // HtmlSource is cached separately, so raising its change here does not rebuild it
+                // from the new Html.
+                SetProperty(ref _html, value);
+                OnPropertyChanged("HtmlSource");
+            }
+        }
+
+        private HtmlWebViewSource _htmlSource;
+        public HtmlWebViewSource HtmlSource
+        {
+            get
+            {
+                if (_htmlSource == null)
+                {
+                    // Built lazily from Html on first read; later changes to Html are not copied
+                    // into this instance.
+                    _htmlSource = new HtmlWebViewSource()
+                    {
+                        Html = this.Html,
+                        BaseUrl = "ms-appx-web:///"
+                    };
+                }
+                return _htmlSource;
+            }
+            set => SetProperty(ref _htmlSource, value);
+        }
+
+
+
+        public ICommand AcceptCommand { get; }
+
+        /// <summary>
+        /// Re-evaluates the Accept button whenever IsBusy flips, so it disables during busy
+        /// periods.
+        /// </summary>
+        protected override void OnIsBusyChanged()
+        {
+            (AcceptCommand as Command)?.ChangeCanExecute();
+        }
+
+        #region Methods   
+
+        public PrivacyPolicyViewModel()
+        {
+            Title = "Политика конфиденциальности";
+            AcceptCommand = new Command(
+                execute: async () => await ExecuteAcceptCommandAsync(),
+                canExecute: () => CanExecuteAcceptCommand());
+        }
+
+        private bool CanExecuteAcceptCommand()
+            => !IsBusy;
+
+        private async System.Threading.Tasks.Task ExecuteAcceptCommandAsync()
+        {
+            try
+            {
+                // Pops whatever page is on top of the main page's stack; navigation errors are
+                // swallowed.
+                await Application.Current.MainPage.Navigation.PopAsync();
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        #endregion
+    }
+}
