@@ -1,6 +1,7 @@
 using Garrefen.Mobile.DataAccess;
 using Garrefen.Mobile.Helpers;
 using Garrefen.Mobile.Interfaces;
+using Garrefen.Mobile.Services;
 using Garrefen.Mobile.Views.Account;
 using System;
 using System.Linq;
@@ -19,6 +20,14 @@ namespace Garrefen.Mobile
 
             ThemeHelper.SetAppTheme();
             AutoMapperHelper.Initialize();
+
+            // The helpers fetch these services through DependencyService.
+            DependencyService.Register<PodcastGroupService>();
+            DependencyService.Register<UserFavoriteService>();
+            DependencyService.Register<UserAchievementService>();
+            DependencyService.Register<UserSettingService>();
+            DependencyService.Register<UserService>();
+            DependencyService.Register<SubscriptionService>();
 
             EnsureDatabase();
 
@@ -117,7 +126,7 @@ namespace Garrefen.Mobile
                     {
                         await SyncHelper.DownloadUserData();
                     }
-                    await UserManager.CheckUserSubscriptionAsync(ignoreCurrentStatus: !inBackground);
+                    await UserManager.CheckUserSubscriptionAsync(showMessage: !inBackground);
                 }
 
                 Helpers.NotificationsHelper.InitReminderNotificationsAsync();

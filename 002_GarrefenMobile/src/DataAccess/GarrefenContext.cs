@@ -1,3 +1,4 @@
+using Garrefen.Dto.Entity;
 using Garrefen.Mobile.DataAccess.Configurations;
 using Garrefen.Mobile.Interfaces;
 using Garrefen.Mobile.Model.Entity;
@@ -28,6 +29,15 @@ namespace Garrefen.Mobile.DataAccess
 
         public GarrefenContext()
         {
+        }
+
+        /// <summary>
+        /// Runs the given SQL as is and reads its rows as podcast DTOs; the DTO has no table of
+        /// its own.
+        /// </summary>
+        public IQueryable<PodcastDto> PodcastDtoPreSql(string sql)
+        {
+            return Set<PodcastDto>().FromSqlRaw(sql);
         }
 
         /// <summary>
@@ -92,6 +102,7 @@ namespace Garrefen.Mobile.DataAccess
             modelBuilder.ApplyConfiguration(new UserSettingConfiguration());
             modelBuilder.ApplyConfiguration(new ThumbnailConfiguration());
             modelBuilder.ApplyConfiguration(new SubscriptionPlanConfiguration());
+            modelBuilder.Entity<PodcastDto>().HasNoKey().ToView(null).Ignore(x => x.Thumbnails).Ignore(x => x.Backgrounds).Ignore(x => x.PodcastData);
         }
     }
 }

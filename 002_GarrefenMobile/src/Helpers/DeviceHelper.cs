@@ -27,11 +27,11 @@ namespace Garrefen.Mobile.Helpers
             switch (Device.RuntimePlatform)
             {
                 case Device.iOS:
-                    return DevicePlatform.iOS;
+                    return DevicePlatform.Ios;
                 case Device.Android:
                     return DevicePlatform.Android;
                 case Device.UWP:
-                    return DevicePlatform.UWP;
+                    return DevicePlatform.Uwp;
                 default:
                     // Platforms other than iOS, Android and UWP throw here, unlike GetStoreName,
                     // which falls back to "Store".

@@ -6,7 +6,7 @@ namespace Garrefen.Mobile.Helpers
 {
     public class QueryParametersHelper
     {
-        public static string PrepareQuery(QueryExtensions.QueryParameters queryParameter, QueryExtensions.QueryOptions[] queryOptions)
+        public static string PrepareQuery(QueryExtensions.QueryParameters queryParameter, params QueryExtensions.QueryOptions[] queryOptions)
         {
             var result = String.Empty;
             // A null or empty options list gives an empty string, so nothing is appended to the

@@ -169,14 +169,19 @@ namespace Garrefen.Mobile.Helpers
         }
 
         /// <summary>
-        /// The getter never reads the saved value, so anything assigned here has no effect on what
-        /// is returned.
+        /// Returns a saved non-blank endpoint, or else the built-in default for the current mode.
         /// </summary>
         public static string BaseSocialAuthApiEndpoint
         {
             get
             {
-                return DeveloperMode ? _developerApiEndpoint : "https://api.sample.example/api";
+                var baseSocialAuthApiEndpoint = DeveloperMode ? _developerApiEndpoint : "https://api.sample.example/api";
+                var saved = Preferences.Get("BaseSocialAuthApiEndpoint", null);
+                if (!string.IsNullOrWhiteSpace(saved))
+                {
+                    baseSocialAuthApiEndpoint = saved;
+                }
+                return baseSocialAuthApiEndpoint;
             }
             set
             {

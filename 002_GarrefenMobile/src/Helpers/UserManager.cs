@@ -98,6 +98,7 @@ namespace Garrefen.Mobile.Helpers
                     if (showMessage && (Settings.LastExpiredReminderTime < DateTime.Today))
                     {
                         Settings.LastExpiredReminderTime = DateTime.Today;
+                        NotificationsHelper.ShowSubscriptionExpired();
                     }                    
                 }
                 else if (Settings.SubscriptionInGrace)
@@ -110,6 +111,7 @@ namespace Garrefen.Mobile.Helpers
                         (gracePeriodDaysLeft == 7 || gracePeriodDaysLeft == 3 || gracePeriodDaysLeft == 1))
                     {     
                         Settings.LastInGraceReminderTime = DateTime.Today;
+                        NotificationsHelper.ShowSubscriptionInGrace();
                     }                    
                 }
                 else
@@ -206,23 +208,8 @@ namespace Garrefen.Mobile.Helpers
             }
             catch (InAppBillingPurchaseException purchaseEx)
             {
-                var message = string.Empty;
-                switch (purchaseEx.PurchaseError)
-                {
-                    case PurchaseError.AppStoreUnavailable:
-                        message = "Currently the app store seems to be unavailable. Try again later.";
-                        break;
-                    case PurchaseError.BillingUnavailable:
-                        message = "Billing seems to be unavailable, please try again later.";
-                        break;
-                    case PurchaseError.PaymentInvalid:
-                        message = "Payment seems to be invalid, please try again.";
-                        break;
-                    case PurchaseError.PaymentNotAllowed:
-                        message = "Payment does not seem to be enabled/allowed, please try again.";
-                        break;
-                }
-                // Purchase errors not listed above leave the message empty.
+                var message = GetPurchaseErrorMessage(purchaseEx.PurchaseError);
+                // Purchase errors not listed in GetPurchaseErrorMessage leave the message empty.
                 if (string.IsNullOrWhiteSpace(message))
                 {
                     return true;
@@ -237,6 +224,26 @@ namespace Garrefen.Mobile.Helpers
                 await billing.DisconnectAsync();
             }
             return true;
+        }
+        internal static string GetPurchaseErrorMessage(PurchaseError purchaseError)
+        {
+            var message = string.Empty;
+            switch (purchaseError)
+            {
+                case PurchaseError.AppStoreUnavailable:
+                    message = "Currently the app store seems to be unavailable. Try again later.";
+                    break;
+                case PurchaseError.BillingUnavailable:
+                    message = "Billing seems to be unavailable, please try again later.";
+                    break;
+                case PurchaseError.PaymentInvalid:
+                    message = "Payment seems to be invalid, please try again.";
+                    break;
+                case PurchaseError.PaymentNotAllowed:
+                    message = "Payment does not seem to be enabled/allowed, please try again.";
+                    break;
+            }
+            return message;
         }
         internal static async Task CheckSubscriptionAsync(AccessType accessType, Func<Task> subscribedOrFreeAsync, 
             Func<Task> premiumContentAsync, Func<Task> subscriptionExpiredAsync)
@@ -264,9 +271,9 @@ namespace Garrefen.Mobile.Helpers
         }
         private static async Task CheckPremiumSubscriptionAsync(AccessType accessType, Func<Task> subscribedOrFreeAsync, Func<Task> premiumContentAsync)
         {
-            // Only OnlyForSubscribed content depends on the subscription. Expired users get
+            // Only Paid content depends on the subscription. Expired users get
             // premiumContentAsync instead of the content handler.
-            if (accessType == AccessType.OnlyForSubscribed)
+            if (accessType == AccessType.Paid)
             {
                 if (Settings.SubscriptionExpired)
                 {

@@ -6,6 +6,8 @@ using System.Threading.Tasks;
 
 using AutoMapper;
 
+using Microsoft.EntityFrameworkCore;
+
 using Newtonsoft.Json;
 
 using Garrefen.Dto;
@@ -184,6 +186,93 @@ namespace Garrefen.Mobile.Services
 
                     if (response.IsSuccessStatusCode)
                         success = true;
+                }
+            } catch (Exception e) {
+            }
+
+            return success;
+        }
+
+        /// <summary>
+        /// Reads the local cache after pulling the API's latest items into it when online.
+        /// </summary>
+        public virtual async Task<IEnumerable<TDto>> GetItemsAsync(bool forceRefresh = false) {
+            IEnumerable<TDto> dtos = null;
+
+            try {
+                await PullLatestAsync();
+
+                dtos = Mapper.Map<List<TDto>>(await _repository.GetAll().ToListAsync());
+            } catch (Exception e) {
+            }
+
+            return dtos;
+        }
+
+        public virtual async Task<bool> AddItemAsync(TDto dto) {
+            var success = false;
+
+            try {
+                await InitializeAsync(initializeDatabase: true);
+
+                await _repository.AddAsync(Mapper.Map<TEntity>(dto));
+                await _repository.SaveAsync();
+
+                if (IsInternetConnected()) {
+                    var content = new StringContent(JsonConvert.SerializeObject(dto), System.Text.Encoding.UTF8, "application/json");
+
+                    var response = await ApiClient.PostAsync(ApiUrl, content);
+
+                    if (response.IsSuccessStatusCode)
+                        success = true;
+                }
+            } catch (Exception e) {
+            }
+
+            return success;
+        }
+
+        public virtual async Task<bool> DeleteItemAsync(int id) {
+            var success = false;
+
+            try {
+                await InitializeAsync(initializeDatabase: true);
+
+                await _repository.DeleteAsync(id);
+                await _repository.SaveAsync();
+
+                if (IsInternetConnected()) {
+                    var response = await ApiClient.DeleteAsync($"{ApiUrl}/{id}");
+
+                    if (response.IsSuccessStatusCode)
+                        success = true;
+                }
+            } catch (Exception e) {
+            }
+
+            return success;
+        }
+
+        /// <summary>
+        /// Saves every item the API lists into the local cache; false when offline or nothing
+        /// came back.
+        /// </summary>
+        public virtual async Task<bool> PullLatestAsync() {
+            var success = false;
+
+            try {
+                await InitializeAsync(initializeDatabase: true);
+
+                if (IsInternetConnected()) {
+                    var dtos = await RequestApiAsync<List<TDto>>(ApiUrl);
+
+                    if (dtos != null) {
+                        foreach (var dto in dtos) {
+                            await SaveItemToCacheAsync(dto);
+                        }
+
+                        success = true;
+                    }
                 }
             } catch (Exception e) {
             }

@@ -17,7 +17,7 @@ namespace Garrefen.Mobile.Services
     {
         protected override string ApiUrl => $"{Settings.BaseApiEndpoint}/users";
         /// <summary>
-        /// The minimum value for a Listened statistic to be kept. Values below it are dropped
+        /// The minimum value for a Session statistic to be kept. Values below it are dropped
         /// before touching the database.
         /// </summary>
         private readonly int _sessionThreshold = 60;
@@ -57,7 +57,7 @@ namespace Garrefen.Mobile.Services
         public async Task<UserStatisticDto> AddUserStatisticsAsync(int userId, int podcastId, StatisticTypeName type, DateTimeOffset date, decimal value)
         {
             // Only save listend sessions over the session threshold.
-            if (type == StatisticTypeName.Listened && value < _sessionThreshold)
+            if (type == StatisticTypeName.Session && value < _sessionThreshold)
             {
                 return null;
             }

@@ -350,6 +350,31 @@ namespace Garrefen.Mobile.Views
             }
         }
 
+        private async void Favorites_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new UserFavoritesListPage());
+        }
+
+        private async void Achievements_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new AchievementsPage());
+        }
+
+        private async void Profile_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new ProfilePage());
+        }
+
+        private async void Settings_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new SettingsPage());
+        }
+
+        private async void About_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new AboutPage());
+        }
+
         /// <summary>
         /// Clears any selection left after a tap so the row does not stay highlighted.
         /// </summary>

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace Garrefen.Mobile.Views.Account
+{
+    public partial class LoginPage : ContentPage
+    {
+        public LoginPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
