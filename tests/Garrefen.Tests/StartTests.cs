@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Linq;
+using Garrefen.Mobile.Helpers;
+using Garrefen.Mobile.Views;
+using Garrefen.Mobile.Views.Account;
+using Microsoft.Data.Sqlite;
+using Xunit;
+
+namespace Garrefen.Tests
+{
+    public class StartTests
+    {
+        static string[] Tables(TestDevice device)
+        {
+            using (var connection = new SqliteConnection($"Data Source={device.PersonalPath("Herennow.db")};Pooling=False"))
+            {
+                connection.Open();
+                using (var command = new SqliteCommand("select name from sqlite_master where type = 'table'", connection))
+                using (var reader = command.ExecuteReader())
+                    return Enumerable.Range(0, int.MaxValue).TakeWhile(_ => reader.Read()).Select(_ => reader.GetString(0)).ToArray();
+            }
+        }
+
+        [Fact]
+        public void FirstStartWithoutUserShowsLoginAndCreatesEveryTable()
+        {
+            using (var device = new TestDevice())
+            {
+                device.Start();
+
+                Assert.IsType<LoginPage>(device.Phone.CurrentPage);
+                Assert.Contains("[Войти]", device.Phone.Screen());
+                Assert.Superset(new[] { "AchievementType", "Promotion", "Podcast", "PodcastData", "PodcastGroup", "User", "UserAchievement", "UserFavorite", "UserSetting", "UserStatistic", "Thumbnail", "SubscriptionPlan" }.ToHashSet(), Tables(device).ToHashSet());
+            }
+        }
+
+        [Fact]
+        public void StoredUserStartsOnMainStack()
+        {
+            using (var device = new TestDevice())
+            {
+                device.SignedInUser();
+                device.Start();
+
+                Assert.IsType<MainPage>(device.Phone.CurrentPage);
+            }
+        }
+
+        [Fact]
+        public void ChangedMinorVersionRecreatesDatabase()
+        {
+            using (var device = new TestDevice())
+            {
+                device.Start(new Version(2, 4, 7));
+                using (var connection = new SqliteConnection($"Data Source={device.PersonalPath("Herennow.db")};Pooling=False"))
+                {
+                    connection.Open();
+                    new SqliteCommand("create table Leftover (Id int)", connection).ExecuteNonQuery();
+                }
+                device.Restart(new Version(2, 5, 0));
+
+                Assert.DoesNotContain("Leftover", Tables(device));
+                Assert.Contains("UserSetting", Tables(device));
+                Assert.Equal(5, Settings.CurrentDbVersion);
+            }
+        }
+    }
+}
