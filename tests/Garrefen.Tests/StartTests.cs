@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Garrefen.Mobile.DataAccess;
 using Garrefen.Mobile.Helpers;
 using Garrefen.Mobile.Views;
 using Garrefen.Mobile.Views.Account;
@@ -63,6 +64,31 @@ namespace Garrefen.Tests
                 Assert.DoesNotContain("Leftover", Tables(device));
                 Assert.Contains("UserSetting", Tables(device));
                 Assert.Equal(5, Settings.CurrentDbVersion);
+            }
+        }
+
+        [Fact]
+        public void StartDownloadsTheCatalogueIntoTheLocalDatabase()
+        {
+            using (var device = new TestDevice())
+            {
+                device.Start();
+
+                using (var db = new GarrefenContext())
+                    Assert.Equal(device.Store.Catalogue.Groups.Select(g => g.Id).OrderBy(id => id), db.PodcastGroup.Select(g => g.Id).OrderBy(id => id).ToList());
+            }
+        }
+
+        [Fact]
+        public void StoredUserUnknownToServerIsLoggedOutToLogin()
+        {
+            using (var device = new TestDevice())
+            {
+                Xamarin.Essentials.Preferences.Set("UserId", 42);
+                device.Start();
+
+                Assert.IsType<LoginPage>(device.Phone.CurrentPage);
+                Assert.Equal(0, Settings.UserId);
             }
         }
     }
