@@ -78,6 +78,11 @@ namespace Garrefen.Tests
             return Start(appVersion);
         }
 
+        /// <summary>
+        /// Runs app code on the main thread, as the app itself would, and waits for its result.
+        /// </summary>
+        public T Run<T>(Func<Task<T>> call) => Phone.Loop.Invoke(call).GetAwaiter().GetResult();
+
         public T ViewModel<T>() where T : class => Phone.Loop.Invoke(() => Phone.CurrentPage.BindingContext as T);
 
         public string Get(string path)
