@@ -32,6 +32,7 @@ namespace GarrefenApi
         public UserDto User { get; set; }
         public string Password { get; set; }
         public bool Paid { get; set; }
+        public int? GraceDaysLeft { get; set; }
         public List<UserFavoriteDto> Favorites { get; } = new List<UserFavoriteDto>();
         public List<UserSettingDto> Settings { get; } = new List<UserSettingDto>();
         public List<UserStatisticDto> Statistics { get; } = new List<UserStatisticDto>();
@@ -79,6 +80,15 @@ namespace GarrefenApi
         }
 
         /// <summary>
+        /// For a test's own call only: the subscription is in its grace period with daysLeft.
+        /// </summary>
+        public void SetGrace(int userId, int? daysLeft)
+        {
+            lock (Lock)
+                Find(userId).GraceDaysLeft = daysLeft;
+        }
+
+        /// <summary>
         /// The newest change of what a .../time route covers; an empty set answers the earliest
         /// time, so a client's copy is never older than nothing.
         /// </summary>
@@ -90,26 +100,20 @@ namespace GarrefenApi
 
         public ValidationResultDto Validate(UserRecord user, string productSku)
         {
-            var plan = Catalogue.Plans.FirstOrDefault(p => p.ProductSku == productSku) ?? Catalogue.Plans.First(p => p.Kind == (int)DevicePlatform.Android);
-            return user?.Paid == true
-                ? new ValidationResultDto
-                {
-                    IsValid = true,
-                    IsInGracePeriod = false,
-                    UserId = user.User.Id,
-                    ValidationMessage = "Подписка действительна.",
-                    SubscriptionPlanId = plan.Id,
-                    SubscriptionPlanProductSku = plan.ProductSku,
-                    SubscriptionPlanDescription = plan.Description,
-                    SubscriptionPlanShowOnList = plan.ShowOnList
-                }
-                : new ValidationResultDto
-                {
-                    IsValid = false,
-                    IsInGracePeriod = false,
-                    UserId = user?.User.Id ?? 0,
-                    ValidationMessage = "Подписка не оформлена."
-                };
+            var paid = user?.Paid == true;
+            var plan = paid ? Catalogue.Plans.FirstOrDefault(p => p.ProductSku == productSku) ?? Catalogue.Plans.First(p => p.Kind == (int)DevicePlatform.Android) : null;
+            return new ValidationResultDto
+            {
+                IsValid = paid,
+                IsInGracePeriod = user?.GraceDaysLeft != null,
+                GracePeriodDaysLeft = user?.GraceDaysLeft,
+                UserId = user?.User.Id ?? 0,
+                ValidationMessage = paid ? "Подписка действительна." : "Подписка не оформлена.",
+                SubscriptionPlanId = plan?.Id,
+                SubscriptionPlanProductSku = plan?.ProductSku,
+                SubscriptionPlanDescription = plan?.Description,
+                SubscriptionPlanShowOnList = plan?.ShowOnList == true
+            };
         }
 
         /// <summary>
