@@ -1,4 +1,3 @@
-using Garrefen.Mobile.Helpers;
 using Garrefen.Mobile.ViewModels;
 using Xamarin.Forms;
 
@@ -28,9 +27,6 @@ namespace Garrefen.Mobile.Views
             }
         }
 
-        /// <summary>
-        /// Same subscription flow as the home page's new podcasts, opening PodcastPage.
-        /// </summary>
         private async void OnItemSelected(object sender, SelectedItemChangedEventArgs args)
         {
             var podcastItem = args.SelectedItem as PodcastItemViewModel;
@@ -41,23 +37,7 @@ namespace Garrefen.Mobile.Views
                     listView.SelectedItem = null;
                 }
 
-                await UserManager.CheckSubscriptionAsync(
-                    podcastItem.AccessType,
-                    async () =>
-                    {
-                        await Navigation.PushAsync(new PodcastPage(podcastItem));
-                    },
-                    async () =>
-                    {
-                        if (await DisplayAlert("Спасибо за проявленный интерес", "На создание и поддержку приложения мы тратим большое количество ресурсов. Мы будем признательны, если Вы поддержите проект Здесь и Сейчас и оформите платную подписку. Выберите подписку и получите доступ ко всем медитациям.", "Выбрать", "Не сейчас"))
-                        {
-                            await Navigation.PushAsync(new SubscriptionPlansListPage());
-                        }
-                    },
-                    async () =>
-                    {
-                        await Navigation.PushAsync(new SubscriptionPlansListPage());
-                    });
+                await PodcastPage.OpenAsync(this, podcastItem);
             }
         }
 
