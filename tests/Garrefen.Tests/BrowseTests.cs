@@ -153,5 +153,29 @@ namespace Garrefen.Tests
                 Assert.IsType<PodcastsListPage>(device.Phone.CurrentPage);
             }
         }
+
+        [Fact]
+        public void RatingIsAskedOnceAfterFiveListenedPodcasts()
+        {
+            using (var device = new TestDevice())
+            {
+                device.SignedInUser();
+                device.Start();
+                Settings.ListenedPodcastCount = 4;
+                device.Phone.Tap("О нас");
+                device.Phone.Back();
+                Assert.Empty(device.Phone.Alerts);
+
+                Settings.ListenedPodcastCount = 5;
+                device.Phone.AnswerNextAlert(true);
+                device.Phone.Tap("О нас");
+                device.Phone.Back();
+                device.Phone.Tap("О нас");
+                device.Phone.Back();
+
+                Assert.StartsWith("[alert] Вам понравилось приложение?", device.Phone.Alerts.Single());
+                Assert.Equal(1, device.Phone.Rating.Requests);
+            }
+        }
     }
 }
