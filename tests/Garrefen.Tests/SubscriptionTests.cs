@@ -23,7 +23,7 @@ namespace Garrefen.Tests
         static bool Notified(TestDevice device, int id) => device.Phone.Notifications.Scheduled.Remove(id);
 
         [Fact]
-        public void ExpiredUserSeesTheBannerWithTheServersAndroidPlans()
+        public void ExpiredUserBuysFromTheBannerWithTheServersAndroidPlans()
         {
             using (var device = new TestDevice())
             {
@@ -37,6 +37,10 @@ namespace Garrefen.Tests
                 Assert.Contains("Срок вашей подписки закончился.", screen);
                 Assert.Equal(new[] { "sub_monthly.android", "sub_yearly.android" }, device.ViewModel<SubscriptionPlansViewModel>().SubscriptionPlansList.Select(p => p.ProductSku));
                 Assert.Contains("Monthly | Месяц — 299 ₽", screen);
+
+                device.Phone.Select("Monthly");
+                Assert.Equal("[alert] Подписка: Покупка не совершена. [] [OK] -> OK", device.Phone.Alerts.Last());
+                Assert.True(Settings.SubscriptionExpired);
             }
         }
 

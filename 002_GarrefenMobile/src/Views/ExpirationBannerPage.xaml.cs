@@ -29,7 +29,8 @@ namespace Garrefen.Mobile.Views
         }
 
         /// <summary>
-        /// Clearing the selection lets the same plan be selected again.
+        /// Clearing the selection lets the same plan be selected again; the picked plan is then
+        /// purchased.
         /// </summary>
         private void OnItemSelected(object sender, SelectedItemChangedEventArgs args)
         {
@@ -38,6 +39,11 @@ namespace Garrefen.Mobile.Views
                 if (sender is ListView listView)
                 {
                     listView.SelectedItem = null;
+                }
+
+                if (BindingContext is SubscriptionPlansViewModel viewModel)
+                {
+                    viewModel.PurchaseCommand.Execute(args.SelectedItem);
                 }
             }
         }
