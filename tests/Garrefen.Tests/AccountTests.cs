@@ -10,7 +10,7 @@ namespace Garrefen.Tests
 {
     public class AccountTests
     {
-        static void Register(TestDevice device, string name, string email, string password)
+        internal static void Register(TestDevice device, string name, string email, string password)
         {
             device.Phone.Tap("Регистрация");
             device.Phone.Type("Имя", name);

@@ -124,7 +124,7 @@ namespace Garrefen.Tests
         }
 
         [Fact]
-        public void LogoutClearsTheAccountAndShowsLogin()
+        public void LogoutClearsTheAccountAndShowsLoginAlsoAfterRegistering()
         {
             using (var device = new TestDevice())
             {
@@ -140,6 +140,12 @@ namespace Garrefen.Tests
                 Assert.Equal(0, Settings.ListenedPodcastCount);
                 Assert.False(Settings.SubscriptionExpired);
                 Assert.Equal(device.ApiUrl, Settings.BaseApiEndpoint);
+
+                AccountTests.Register(device, "Ира", "ira@example.com", "secret1");
+                device.Phone.Tap("Начать");
+                device.Phone.Tap("Профиль");
+                device.Phone.Tap("Выйти");
+                Assert.IsType<LoginPage>(device.Phone.CurrentPage);
             }
         }
     }

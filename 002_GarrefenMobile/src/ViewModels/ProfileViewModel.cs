@@ -70,6 +70,7 @@ namespace Garrefen.Mobile.ViewModels
         {
             await UserManager.LogoutAsync();
             NavigationHelper.SwitchNavigationStack(NavigationStackType.Login);
+            await Application.Current.MainPage.Navigation.PopToRootAsync();
         }
     }
 }
