@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Garrefen.Dto.Entity;
 using Garrefen.Mobile.DataAccess;
 using Garrefen.Mobile.Helpers;
 using Garrefen.Mobile.Views;
@@ -37,14 +38,21 @@ namespace Garrefen.Tests
         }
 
         [Fact]
-        public void StoredUserStartsOnMainStack()
+        public void StoredUserStartsOnMainStackWithTheServersFavourites()
         {
             using (var device = new TestDevice())
             {
-                device.SignedInUser();
+                var userId = device.SignedInUser();
                 device.Start();
-
                 Assert.IsType<MainPage>(device.Phone.CurrentPage);
+
+                // A favourite made on another device, of a podcast this one has cached.
+                device.Phone.Select("Основы");
+                device.Store.Find(userId).Favorites.Add(new UserFavoriteDto { Id = 2, UserId = userId, PodcastId = 2, PodcastName = "Осознанное дыхание", PodcastDescription = "Осознанное дыхание — практика", CreatedDate = DateTimeOffset.UtcNow });
+                device.Restart();
+
+                using (var db = new GarrefenContext())
+                    Assert.Equal(2, db.UserFavorite.Single(f => f.UserId == userId).PodcastId);
             }
         }
 

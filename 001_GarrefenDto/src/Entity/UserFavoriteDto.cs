@@ -10,8 +10,8 @@ namespace Garrefen.Dto.Entity
         public int Id { get; set; }
         public int UserId { get; set; }
         public int PodcastId { get; set; }
-        public int PodcastName { get; set; }
-        public int PodcastDescription { get; set; }
+        public string PodcastName { get; set; }
+        public string PodcastDescription { get; set; }
         public DateTimeOffset CreatedDate { get; set; }
     }
 }
