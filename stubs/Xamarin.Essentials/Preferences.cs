@@ -73,5 +73,12 @@ namespace Xamarin.Essentials
             Preferences.Write("securestorage.json", key, value);
             return System.Threading.Tasks.Task.CompletedTask;
         }
+
+        public static bool Remove(string key)
+        {
+            var found = Preferences.Load("securestorage.json").ContainsKey(key);
+            Preferences.Write("securestorage.json", key, null);
+            return found;
+        }
     }
 }

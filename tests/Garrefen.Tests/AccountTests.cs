@@ -78,7 +78,7 @@ namespace Garrefen.Tests
         }
 
         [Fact]
-        public void LoginWithRightPasswordShowsMainPage()
+        public void LoginWithRightPasswordShowsMainPageAndKeepsThePasswordInSecureStorage()
         {
             using (var device = new TestDevice())
             {
@@ -90,6 +90,8 @@ namespace Garrefen.Tests
 
                 Assert.IsType<MainPage>(device.Phone.CurrentPage);
                 Assert.Equal(id, Settings.UserId);
+                Assert.Equal("secret1", Settings.Password);
+                Assert.Null(Xamarin.Essentials.Preferences.Get("Password", null));
             }
         }
 

@@ -219,8 +219,14 @@ namespace Garrefen.Mobile.Helpers
         }
         public static string Password
         {
-            get => Preferences.Get("Password", null);
-            set => Preferences.Set("Password", value);
+            get => GetStringValueOrDefault("Password", null).GetAwaiter().GetResult();
+            set
+            {
+                if (value == null)
+                    SecureStorage.Remove("Password");
+                else
+                    AddOrUpdateValue("Password", value).GetAwaiter().GetResult();
+            }
         }
         [Obsolete("Not used")]
         public static DateTime SubscriptionExpirationDate
