@@ -16,6 +16,8 @@ namespace Garrefen.Tests
             device.Phone.Type("Имя", name);
             device.Phone.Type("Email", email);
             device.Phone.Type("Пароль", password);
+            device.Phone.Toggle(1, true);
+            device.Phone.Toggle(2, true);
             device.Phone.Tap("Зарегистрироваться");
         }
 
@@ -40,7 +42,7 @@ namespace Garrefen.Tests
         }
 
         [Fact]
-        public void RegisterRejectsInvalidInputWithoutCallingTheServer()
+        public void RegisterRejectsInvalidInputOrNoAgreementWithoutCallingTheServer()
         {
             using (var device = new TestDevice())
             {
@@ -57,6 +59,11 @@ namespace Garrefen.Tests
                 device.Phone.Type("Пароль", "secret1");
                 device.Phone.Tap("Зарегистрироваться");
                 Assert.Equal("Пожалуйста задайте ваше имя", device.ViewModel<RegisterViewModel>().Status);
+
+                // Without agreeing to the terms of use, registering does nothing.
+                device.Phone.Type("Имя", "Ира");
+                device.Phone.Toggle(1, false);
+                device.Phone.Tap("Зарегистрироваться");
 
                 Assert.Null(device.Store.FindByEmail("ira@example.com"));
                 Assert.IsType<RegisterPage>(device.Phone.CurrentPage);

@@ -27,7 +27,7 @@ namespace Garrefen.Mobile.ViewModels.Account
             set
             {
                 // Each input setter refreshes RegisterCommand so bound buttons re-query
-                // CanExecute, though it currently depends only on IsBusy.
+                // CanExecute, which depends on IsBusy and both agreement flags.
                 SetProperty(ref _name, value);
                 (RegisterCommand as Command)?.ChangeCanExecute();
             }
@@ -138,7 +138,7 @@ namespace Garrefen.Mobile.ViewModels.Account
         }
 
         private bool CanExecuteRegisterCommand()
-            => !IsBusy;
+            => !IsBusy && TermsOfServiceAgree && PrivacyPolicyAgree;
 
         /// <summary>
         /// Mixed Cyrillic and Latin passwords need only six characters; single-script ones also
