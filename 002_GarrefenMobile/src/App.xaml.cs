@@ -79,10 +79,11 @@ namespace Garrefen.Mobile
                     }
                     catch (Exception)
                     {
-                        // Database is busy. Accepted
+                        // Database is busy: the old version stays recorded, so the next start
+                        // tries the rebuild again.
+                        dbVersion = Settings.CurrentDbVersion;
                     }
-                    // This also runs after a failed delete. If the old database still exists it is
-                    // kept as is, and the new version is recorded anyway.
+                    // This also runs after a failed delete, and then keeps the old database as is.
                     db.Database.EnsureCreatedAsync().GetAwaiter().GetResult();
                     Settings.CurrentDbVersion = dbVersion;
                 }

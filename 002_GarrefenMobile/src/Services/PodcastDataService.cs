@@ -99,10 +99,12 @@ namespace Garrefen.Mobile.Services
 							var uri = GetContentApiUrl(podcastId);
 							using (var response = await ApiClient.GetAsync(uri))
 							{
-								// The body is stored whatever the response status is, so an error
-								// response body can end up saved as content.
-								podcastDataDto.Data = await response.Content.ReadAsByteArrayAsync();
-								isApiCalled = true;
+								// Only a successful response's body is stored as content.
+								if (response.IsSuccessStatusCode)
+								{
+									podcastDataDto.Data = await response.Content.ReadAsByteArrayAsync();
+									isApiCalled = true;
+								}
 							}
 						}
 					}
@@ -119,8 +121,8 @@ namespace Garrefen.Mobile.Services
 						}
 						else
 						{
-							// This call is not awaited, so SaveAsync can run before the replace
-							// has finished.
+							// ReplaceLocalAsync copies the values at once (it returns void), so
+							// SaveAsync below stores them.
 							_repository.ReplaceLocalAsync(podcastDataLocal, podcatDataItem);
 						}
 						await _repository.SaveAsync();

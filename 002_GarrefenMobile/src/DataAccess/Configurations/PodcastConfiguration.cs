@@ -49,7 +49,7 @@ namespace Garrefen.Mobile.DataAccess.Configurations
             entityTypeBuilder.HasMany(a => a.UserFavorites).WithOne(b => b.Podcast).IsRequired(false);
             // This side is also configured from PodcastDataConfiguration, and both must name the
             // same navigation pair, Podcast and PodcastData.
-            entityTypeBuilder.HasMany(a => a.PodcastData).WithOne(b => b.Podcast).IsRequired(false);
+            entityTypeBuilder.HasMany(a => a.PodcastData).WithOne(b => b.Podcast).IsRequired();
             #endregion
         }
     }
