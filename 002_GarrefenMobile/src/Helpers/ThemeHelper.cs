@@ -40,8 +40,8 @@ namespace Garrefen.Mobile.Helpers
             }
             else
             {
-                result = Application.Current.UserAppTheme == OSAppTheme.Dark;
-                // On Android the platform helper decides and replaces the UserAppTheme check
+                result = Application.Current.RequestedTheme == OSAppTheme.Dark;
+                // On Android the platform helper decides and replaces the RequestedTheme check
                 // above.
                 if (Device.RuntimePlatform == Device.Android)
                 {

@@ -178,7 +178,7 @@ namespace Garrefen.Mobile.Services
                     return result;
                 }
 
-                Settings.AccessToken = auth.AccessToken;
+                Settings.AccessToken = token;
                 Settings.AccessTokenExpirationDate = auth.ExpiresIn.HasValue ? auth.ExpiresIn.Value.DateTime : DateTime.MinValue;
 
                 if (auth.Properties.TryGetValue("ExpiresIn", out var expiresIn)) {
@@ -194,7 +194,7 @@ namespace Garrefen.Mobile.Services
                 int.TryParse(userId, out var userIdValue);
                 bool.TryParse(isNewUser, out var isNewUserValue);
 
-                result.Value = new Tuple <string, bool>(auth.AccessToken, isNewUserValue);
+                result.Value = new Tuple <string, bool>(token, isNewUserValue);
 
                 if (email != null) {
                     email = WebUtility.UrlDecode(email);

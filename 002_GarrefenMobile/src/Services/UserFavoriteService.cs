@@ -109,7 +109,7 @@ namespace Garrefen.Mobile.Services
                 if (updateRequired == true || favoriteDtos == null)
                 {
                     url = $"{ApiUrl}/{userId}/favorites";
-                    favoriteDtos = await RequestApiAsync<List<UserFavoriteDto>>(url);
+                    favoriteDtos = await RequestApiAsync<List<UserFavoriteDto>>(url) ?? favoriteDtos;
 
                     // Save the favorites locally.
                     if (favoriteDtos != null && favoriteDtos.Any())

@@ -181,7 +181,7 @@ namespace Garrefen.Mobile.Services
         /// <returns></returns>
         public async Task<bool> SaveUserSettingsAsync(int userId, List<UserSettingDto> settingDtos)
         {
-            // Never set to true, so callers always receive false whatever happened.
+            // True once saved locally, unless the upload to the server then fails.
             var result = false;
             try
             {
@@ -192,6 +192,7 @@ namespace Garrefen.Mobile.Services
                 {
                     await SaveSettingToLocalCacheAsync(userId, dto);
                 }
+                result = true;
 
                 // Then send all the local user settings to the server.
                 if (IsInternetConnected())
@@ -204,7 +205,8 @@ namespace Garrefen.Mobile.Services
                         var messageDtos = Mapper.Map<List<UserSettingDto>>(settings);
                         var content = new System.Net.Http.StringContent(JsonConvert.SerializeObject(messageDtos), System.Text.Encoding.UTF8, "application/json");
                         var url = $"{ApiUrl}/{userId}/settings";
-                        using (var response = await ApiClient.PostAsync(url, content)) ;
+                        using (var response = await ApiClient.PostAsync(url, content))
+                            result = response.IsSuccessStatusCode;
                     }
                 }
             }
