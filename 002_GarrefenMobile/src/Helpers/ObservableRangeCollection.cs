@@ -62,11 +62,14 @@ namespace Garrefen.Mobile.Helpers
             if (collection == null)
                 throw new ArgumentNullException(nameof(collection));
 
-            // Removes the first equal match of each item; items not present are ignored. Count and
-            // indexer change events are not raised here.
+            CheckReentrancy();
+
+            // Removes the first equal match of each item; items not present are ignored.
             foreach (T i in collection)
                 Items.Remove(i);
 
+            OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Count"));
+            OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Item[]"));
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 

@@ -259,7 +259,8 @@ namespace Garrefen.Mobile.Services
                     if (!string.IsNullOrWhiteSpace(content)) result.Message += $": {content}";
                 }
 
-            } catch (Exception) {
+            } catch (Exception e) {
+                result.Message = e.Message;
             }
 
             return result;

@@ -82,7 +82,7 @@ namespace Garrefen.Mobile.Services
 				// is empty.
 				if (!repo.GetAll().Any())
 				{
-					(await GetAllPodcastGroupsAsync()).Any();
+					(await GetAllPodcastGroupsAsync())?.Any();
 				}
 				var podcastGroups = await GetPodcastGroupChildrenAsync(parentId, forceRefresh);
 				// Inactive groups are dropped and the rest are sorted by Order, so the last flag

@@ -27,9 +27,10 @@ namespace Garrefen.Mobile.ViewModels.Account
             }
             set
             {
-                // HtmlSource is cached separately, so raising its change here does not rebuild it
-                // from the new Html.
+                // HtmlSource is cached separately, so it is dropped here and rebuilt from the new
+                // Html on its next read.
                 SetProperty(ref _html, value);
+                _htmlSource = null;
                 OnPropertyChanged("HtmlSource");
             }
         }
@@ -84,12 +85,17 @@ namespace Garrefen.Mobile.ViewModels.Account
         {
             try
             {
+                IsBusy = true;
                 // Pops whatever page is on top of the main page's stack; navigation errors are
                 // swallowed.
                 await Application.Current.MainPage.Navigation.PopAsync();
             }
             catch (Exception ex)
             {
+            }
+            finally
+            {
+                IsBusy = false;
             }
         }
 
