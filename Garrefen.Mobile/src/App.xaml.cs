@@ -63,8 +63,8 @@ namespace Garrefen.Mobile
                 // The database version is the minor part of the app version. For example, "2.5"
                 // and build "31" give "2.5.31", so dbVersion is 5. A malformed string throws, and
                 // the outer catch then skips database setup.
-                var c = new Version(buildVersion + "." + buildNumber);
-                int dbVersion = c.Minor;
+                var version = new Version(buildVersion + "." + buildNumber);
+                int dbVersion = version.Minor;
                 using (GarrefenContext db = new GarrefenContext())
                 {
                     try

@@ -52,7 +52,7 @@ namespace Garrefen.Mobile.DataAccess
             var local = Context.Set<TEntity>().Local.FirstOrDefault(x => x.Id == entity.Id);
             if (local != null && local != entity)
             {
-                ReplaceLocalAsync(local, entity);
+                ReplaceLocal(local, entity);
             }
             else
             {
@@ -83,7 +83,7 @@ namespace Garrefen.Mobile.DataAccess
         /// Copies the scalar values of entity onto the tracked local; navigations are left as they
         /// are.
         /// </summary>
-        public void ReplaceLocalAsync<T>(T local, T entity) where T : class
+        public void ReplaceLocal<T>(T local, T entity) where T : class
         {
             Context.Entry(local).CurrentValues.SetValues(entity);
         }

@@ -60,8 +60,8 @@ namespace Garrefen.Mobile.DataAccess
             // Each platform must register IFileHelper; otherwise DependencyService.Get returns
             // null and the next line throws.
             var fileHelper = DependencyService.Get<IFileHelper>();
-            var _databasePath = fileHelper.GetLocalFilePath(_databaseName);
-            optionsBuilder.UseSqlite($"Filename={_databasePath}");
+            var databasePath = fileHelper.GetLocalFilePath(_databaseName);
+            optionsBuilder.UseSqlite($"Filename={databasePath}");
         }
 
 

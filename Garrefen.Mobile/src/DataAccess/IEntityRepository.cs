@@ -22,6 +22,6 @@ namespace Garrefen.Mobile.DataAccess
         void Delete(TEntity entity);
         Task DeleteAsync<TKey>(TKey id);
         Task<int> SaveAsync();
-        void ReplaceLocalAsync<T>(T local, T entity) where T : class;
+        void ReplaceLocal<T>(T local, T entity) where T : class;
     }
 }

@@ -194,21 +194,21 @@ namespace Garrefen.Mobile.Helpers
                                 if (hmsArr.Length > 1)
                                     Int32.TryParse(hmsArr[1], out minutes);
 
-                                DateTime tageTime = DateTime.Today;
-                                tageTime = tageTime.AddHours(hours);
-                                tageTime = tageTime.AddMinutes(minutes);
+                                DateTime targetTime = DateTime.Today;
+                                targetTime = targetTime.AddHours(hours);
+                                targetTime = targetTime.AddMinutes(minutes);
 
                                 // The id depends only on the hour, so two times in the same hour
                                 // share an id and the later one takes over that reminder.
                                 int notificationId = ReminderNotificationId + hours;
                                 // A time already passed today is moved to tomorrow, so 08:00 set
                                 // at 09:00 first fires the next morning.
-                                if (tageTime.CompareTo(DateTime.Now) <= 0)
-                                    tageTime = tageTime.AddDays(1);
+                                if (targetTime.CompareTo(DateTime.Now) <= 0)
+                                    targetTime = targetTime.AddDays(1);
 
                                 // The message is picked once at scheduling, so a repeating
                                 // reminder keeps that text until it is rescheduled.
-                                DependencyService.Get<ILocalNotificationsHelper>().SendOnTime(notificationId, "Здесь и Сейчас", GenerateReminderMessage(), tageTime, true);
+                                DependencyService.Get<ILocalNotificationsHelper>().SendOnTime(notificationId, "Здесь и Сейчас", GenerateReminderMessage(), targetTime, true);
                                 notificationIds.Add(notificationId.ToString());
                             }
                             catch (Exception)

@@ -42,7 +42,7 @@ namespace Garrefen.Mobile.Helpers
         /// <summary>
         /// Same contract as LaunchAsync, for an already parsed Uri.
         /// </summary>
-        public static async Task<bool> LaunchAsyn(Uri uri)
+        public static async Task<bool> LaunchAsync(Uri uri)
         {
             bool uriSchemeSupported = false;
             try

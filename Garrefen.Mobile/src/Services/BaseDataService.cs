@@ -142,7 +142,7 @@ namespace Garrefen.Mobile.Services
 
                     if (entity is IModifiedEntity modifiedEntity && dto is IModifiedDto modifiedDto) {
                         if (modifiedEntity.UpdatedDate.ToUnixTimeSeconds() < modifiedDto.UpdatedDate.ToUnixTimeSeconds()) {
-                            _repository.ReplaceLocalAsync(entity, Mapper.Map<TEntity>(dto));
+                            _repository.ReplaceLocal(entity, Mapper.Map<TEntity>(dto));
                             await _repository.SaveAsync();
 
                             if (dto is IDtoWithThumbnail dtoWithThumbnail) {
@@ -175,7 +175,7 @@ namespace Garrefen.Mobile.Services
             try {
                 var entity = await _repository.GetAsync(dto.Id);
 
-                _repository.ReplaceLocalAsync(entity, Mapper.Map<TEntity>(dto));
+                _repository.ReplaceLocal(entity, Mapper.Map<TEntity>(dto));
                 await _repository.SaveAsync();
 
                 if (IsInternetConnected()) {
@@ -290,7 +290,7 @@ namespace Garrefen.Mobile.Services
 
                         if (entity is IModifiedEntity modifiedEntity && dto is IModifiedDto modifiedDto) {
                             if (modifiedEntity.UpdatedDate.ToUnixTimeSeconds() < modifiedDto.UpdatedDate.ToUnixTimeSeconds()) {
-                                _thumbnailRepository.ReplaceLocalAsync(entity, Mapper.Map<Thumbnail>(dto));
+                                _thumbnailRepository.ReplaceLocal(entity, Mapper.Map<Thumbnail>(dto));
                                 await _thumbnailRepository.SaveAsync();
                             }
                         }

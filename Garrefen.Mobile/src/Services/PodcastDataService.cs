@@ -112,18 +112,17 @@ namespace Garrefen.Mobile.Services
 					// writes anything.
 					if (isApiCalled && podcastDataDto != null)
 					{
-						var podcatDataItem = Mapper.Map<PodcastData>(podcastDataDto);
+						var podcastDataItem = Mapper.Map<PodcastData>(podcastDataDto);
 
 						// A local row with Id 0 counts as new and is added instead of replaced.
 						if (podcastDataLocal == null || podcastDataLocal.Id == 0)
 						{
-							await _repository.AddAsync(podcatDataItem);
+							await _repository.AddAsync(podcastDataItem);
 						}
 						else
 						{
-							// ReplaceLocalAsync copies the values at once (it returns void), so
-							// SaveAsync below stores them.
-							_repository.ReplaceLocalAsync(podcastDataLocal, podcatDataItem);
+							// ReplaceLocal copies the values at once, so SaveAsync below stores them.
+							_repository.ReplaceLocal(podcastDataLocal, podcastDataItem);
 						}
 						await _repository.SaveAsync();
 					}

@@ -98,11 +98,11 @@ namespace Garrefen.Mobile.Views
             {
                 // The sender is the collection itself. Any other sender type gives null, and
                 // nothing is redrawn.
-                var viewModel = sender as ObservableRangeCollection<PodcastGroupItemViewModel>; ;
-                if (viewModel != null && viewModel.Count > 0)
+                var podcastGroupsList = sender as ObservableRangeCollection<PodcastGroupItemViewModel>;
+                if (podcastGroupsList != null && podcastGroupsList.Count > 0)
                 {
                     PodcastGroupsLayout.Children.Clear();
-                    CreateListViewsWithFastImage(viewModel);
+                    CreateListViewsWithFastImage(podcastGroupsList);
                 }
             }
             catch (Exception)

@@ -283,14 +283,14 @@ namespace Garrefen.Mobile.ViewModels.Account
 
                 // All inputs are trimmed before checks and before sending, so surrounding spaces
                 // never reach the service.
-                var name = CreanText(Name);
+                var name = CleanText(Name);
                 if (string.IsNullOrWhiteSpace(name))
                 {
                     SetStatus("Пожалуйста задайте ваше имя", Settings.RedColor);
                     return;
                 }
 
-                var usernameClean = CreanText(Username);
+                var usernameClean = CleanText(Username);
                 if (string.IsNullOrWhiteSpace(usernameClean))
                 {
                     SetStatus("Пожалуйста введите ваш email адрес", Settings.RedColor);
@@ -303,7 +303,7 @@ namespace Garrefen.Mobile.ViewModels.Account
                     return;
                 }
 
-                var passwordClean = CreanText(Password);
+                var passwordClean = CleanText(Password);
                 if (string.IsNullOrWhiteSpace(passwordClean))
                 {
                     SetStatus("Пожалуйста задайте ваш пароль", Settings.RedColor);
@@ -364,7 +364,7 @@ namespace Garrefen.Mobile.ViewModels.Account
             }
         }
 
-        private string CreanText(string text)
+        private string CleanText(string text)
         {
             // Null stays null, which the callers treat as empty.
             return text?.Trim();
