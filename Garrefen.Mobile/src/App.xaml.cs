@@ -34,7 +34,7 @@ namespace Garrefen.Mobile
             MessagingCenter.Subscribe<object, int>(this, "NotificationId", (sender, noteId) =>
             {
                 // Only these two notification ids switch to the main stack.
-                if (noteId == 2 || noteId == 100)
+                if (noteId == NotificationsHelper.NotFinishedNotificationId || noteId == NotificationsHelper.ReminderNotificationId)
                 {
                     NavigationHelper.SwitchNavigationStack(NavigationStackType.Main, false);
                 }

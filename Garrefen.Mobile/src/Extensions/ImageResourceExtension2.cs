@@ -15,10 +15,9 @@ namespace Garrefen.Mobile.Extensions
             if (Source == null)
                 return null;
 
-            var test = string.Empty;
             var imageSource = new FileImageSource
             {
-                File = test ?? ""
+                File = string.Empty
             };
 
             return imageSource;

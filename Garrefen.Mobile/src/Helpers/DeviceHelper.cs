@@ -17,9 +17,7 @@ namespace Garrefen.Mobile.Helpers
         /// </summary>
         public static T OnPlatform<T>(T iOS, T Android, T WinPhone)
         {
-            var val = default(T);
-
-            return val;
+            return default(T);
         }
 
         public static DevicePlatform GetKind()

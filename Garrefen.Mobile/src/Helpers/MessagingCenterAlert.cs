@@ -8,11 +8,10 @@ namespace Garrefen.Mobile.Helpers
     public class MessagingCenterAlert
     {
         /// <summary>
-        /// Has no effect: the local value is never used.
+        /// Has no effect.
         /// </summary>
         public static void Init()
         {
-            var now = DateTime.UtcNow;
         }
 
         public string Title { get; set; }

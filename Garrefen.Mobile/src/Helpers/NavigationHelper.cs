@@ -76,9 +76,7 @@ namespace Garrefen.Mobile.Helpers
         public static async Task SwitchNavigationStackAsync(NavigationStackType stack, bool popToRoot = false)
         {
             SwitchNavigationStack(stack);
-            // Uses the non-short-circuit operator, but both operands are plain bools, so the
-            // result is the same as with &&.
-            if (stack == NavigationStackType.Main & popToRoot) await Application.Current.MainPage.Navigation.PopToRootAsync();
+            if (stack == NavigationStackType.Main && popToRoot) await Application.Current.MainPage.Navigation.PopToRootAsync();
         }
 
         public static async Task PopModalAsync(bool popToRoot = false)

@@ -74,8 +74,7 @@ namespace Garrefen.Mobile.Helpers
                 // preference again.
                 if (string.IsNullOrWhiteSpace(CountryCode) || force)
                 {
-                    var currentCountryCode = await LocationHelper.GetCurrentCountryCodeAsync();
-                    countryCode = currentCountryCode;
+                    countryCode = await LocationHelper.GetCurrentCountryCodeAsync();
                     if (!string.IsNullOrWhiteSpace(countryCode))
                     {
                         CountryCode = countryCode;
@@ -154,7 +153,7 @@ namespace Garrefen.Mobile.Helpers
         {
             get
             {
-                var baseAzureRegionName = "West Europe";
+                var baseAzureRegionName = DefaultAzureRegionName;
                 var saved = Preferences.Get("BaseAzureRegionName", null);
                 if (!string.IsNullOrWhiteSpace(saved))
                 {

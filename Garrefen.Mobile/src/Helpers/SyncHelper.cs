@@ -38,7 +38,7 @@ namespace Garrefen.Mobile.Helpers
                     return;
                 }
             }
-            catch (Exception ex) { var err = ex.Message; }
+            catch (Exception) { }
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace Garrefen.Mobile.Helpers
                     return;
                 }
             }
-            catch (Exception ex) { var err = ex.Message; }
+            catch (Exception) { }
         }
     }
 }

@@ -8,6 +8,7 @@ using Xamarin.Essentials;
 
 using Newtonsoft.Json;
 
+using Garrefen.Dto;
 using Garrefen.Dto.Auth;
 
 using Garrefen.Mobile.Services.Base;
@@ -161,7 +162,7 @@ namespace Garrefen.Mobile.Services
                 }
 
                 var authUrl = new Uri($"{Settings.BaseSocialAuthApiEndpoint}/mobileauth/{scheme}{settings}");
-                var callbackUrl = new Uri("sellara://");
+                var callbackUrl = new Uri($"{Constants.CallbackScheme}://");
 
                 var auth = await WebAuthenticator.AuthenticateAsync(authUrl, callbackUrl);
 

@@ -271,8 +271,7 @@ namespace Garrefen.Mobile.Views
         /// </summary>
         private async void PodcastGroupListView_ItemSelected(object sender, SelectedItemChangedEventArgs args)
         {
-            var item = args.SelectedItem;
-            var groupItem = item as PodcastGroupItemViewModel;
+            var groupItem = args.SelectedItem as PodcastGroupItemViewModel;
             if (groupItem != null)
             {
                 if (sender is ListView listView)
@@ -319,8 +318,7 @@ namespace Garrefen.Mobile.Views
         /// </summary>
         private async void NewPodcastsView_OnItemSelected(object sender, SelectedItemChangedEventArgs args)
         {
-            var item = args.SelectedItem;
-            var podcastItem = item as PodcastItemViewModel;
+            var podcastItem = args.SelectedItem as PodcastItemViewModel;
             if (podcastItem != null)
             {
                 if (sender is ListView listView)

@@ -61,8 +61,7 @@ namespace Garrefen.Mobile.Views
         /// </summary>
         private async void OnItemSelected(object sender, SelectedItemChangedEventArgs args)
         {
-            var item = args.SelectedItem;
-            var groupItem = item as PodcastGroupItemViewModel;
+            var groupItem = args.SelectedItem as PodcastGroupItemViewModel;
             if (groupItem != null)
             {
                 if (sender is ListView listView)

@@ -161,8 +161,7 @@ namespace Garrefen.Mobile.ViewModels.Account
                 bool isRu = (Regex.IsMatch(password, @"[абвгдеёжзийклмнопрстуфхцчшщъыьэюяАБВГДЕЁЖЗИЙКЛМНОПРСТУФХЦЧШЩЪЫЬЭЮЯ]", RegexOptions.None, TimeSpan.FromMilliseconds(250)));
                 bool isEn = (Regex.IsMatch(password, @"[A-Za-z]", RegexOptions.None, TimeSpan.FromMilliseconds(250)));
 
-                // Non-short-circuit AND is harmless here since both values are already computed.
-                if (isRu & isEn)
+                if (isRu && isEn)
                 {
                     // если есть и англ и рус
                     string pattern = @"(?=^.{6,}$).*$";
@@ -203,7 +202,7 @@ namespace Garrefen.Mobile.ViewModels.Account
                 bool isRu = (Regex.IsMatch(password, @"[абвгдеёжзийклмнопрстуфхцчшщъыьэюяАБВГДЕЁЖЗИЙКЛМНОПРСТУФХЦЧШЩЪЫЬЭЮЯ]", RegexOptions.None, TimeSpan.FromMilliseconds(250)));
                 bool isEn = (Regex.IsMatch(password, @"[A-Za-z]", RegexOptions.None, TimeSpan.FromMilliseconds(250)));
 
-                if (isRu & isEn)
+                if (isRu && isEn)
                 {
                     // если есть и англ и рус
                     isValid = true;
@@ -336,7 +335,7 @@ namespace Garrefen.Mobile.ViewModels.Account
                     // Relies on Settings.UserId having been set by the successful registration;
                     // the save response is not checked, so a failed save does not block
                     // navigation.
-                    var setResponse = await userSettingService.SaveUserSettingsAsync(Settings.UserId, settings);
+                    await userSettingService.SaveUserSettingsAsync(Settings.UserId, settings);
 
                     // The stack switch must come first so the welcome page is pushed onto the new
                     // main stack.
