@@ -130,7 +130,7 @@ namespace Garrefen.Mobile
                     await UserManager.CheckUserSubscriptionAsync(showMessage: !inBackground);
                 }
 
-                Helpers.NotificationsHelper.InitReminderNotificationsAsync();
+                NotificationsHelper.InitReminderNotificationsAsync();
             }
             catch (Exception) { }
 

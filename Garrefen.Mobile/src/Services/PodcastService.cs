@@ -388,9 +388,8 @@ namespace Garrefen.Mobile.Services
                 }
                 else
                 {
-                    // Before the fresh list is cached, the new flag is dropped for these ids in
-                    // the repository, and this must come first so the cache ends up matching the
-                    // server's current set.
+                    // Before the fresh list is cached, the new flag is dropped from every cached
+                    // podcast not in it, so the cache ends up matching the server's current set.
                     await (_repository as PodcastRepository).DropNewFlagToPodcastsAsync(podcastDtos.Select(p => p.Id).ToList());
 
                     foreach (var podcastDto in podcastDtos)
