@@ -28,7 +28,7 @@ namespace Garrefen.Mobile.Helpers
             DependencyService.Get<IPlatformHelper>().SetTheme(!userTheme, darkTheme);
 
             var color = darkTheme ? (Xamarin.Forms.Color)Application.Current.Resources["PrimaryColorDark"] : (Xamarin.Forms.Color)Application.Current.Resources["PrimaryColorLight"];
-            DependencyService.Get<IEnvironmentHelper>()?.SetStatusBarColor((System.Drawing.Color)color, darkTheme);
+            DependencyService.Get<IEnvironmentHelper>()?.SetStatusBarColor(color, darkTheme);
         }
 
         public static bool IsDarkAppTheme()
