@@ -20,12 +20,11 @@ namespace Garrefen.Mobile.DataAccess.Repositories
         /// </summary>
         public async Task<List<PodcastGroup>> GetChildrenAsync(int groupId)
         {
-            var data = await GetAll()
+            return await GetAll()
                 .Include(t => t.Thumbnails)
                 .Include(t => t.Backgrounds)
                 .Include(t => t.ChildPodcastGroups).Where(t => t.ParentId == (groupId == 0 ? (int?)null : (int?)groupId) && t.Active)
                 .ToListAsync();
-            return data;
         }
 
         /// <summary>
@@ -46,11 +45,10 @@ namespace Garrefen.Mobile.DataAccess.Repositories
         /// </summary>
         public async Task<List<PodcastGroup>> GetMainGroupsAsync()
         {
-            var data = await GetAll()
+            return await GetAll()
                 .Include(t => t.Thumbnails)
                 .Include(t => t.Backgrounds).Where(t => t.ParentId == null)
                 .ToListAsync();
-            return data;
         }
     }
 }
